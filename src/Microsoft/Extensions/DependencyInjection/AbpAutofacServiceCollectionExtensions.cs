@@ -1,0 +1,29 @@
+using System;
+using Autofac;
+using Microsoft.Extensions.DependencyInjection;
+using Volo.Abp;
+
+namespace Microsoft.Extensions.DependencyInjection;
+
+public static class AbpAutofacServiceCollectionExtensions
+{
+    public static ContainerBuilder GetContainerBuilder(this IServiceCollection services)
+    {
+        Check.NotNull(services, nameof(services));
+
+        var builder = services.GetObjectOrNull<ContainerBuilder>();
+        // A missing builder means the container was never set up for this collection, so fail with
+        // a hint instead of returning null.
+        if (builder == null)
+        {
+            throw new AbpException("Could not find ContainerBuilder. Be sure that you have called UseAutofac method before!");
+        }
+
+        return builder;
+    }
+
+    public static IServiceProvider BuildAutofacServiceProvider(this IServiceCollection services, Action<ContainerBuilder> builderAction = null)
+    {
+        return services.BuildServiceProviderFromFactory(builderAction);
+    }
+}
