@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Autofac;
 using Castle.DynamicProxy;
+using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Castle;
 using Volo.Abp.Modularity;
 using Xunit;
@@ -35,6 +37,38 @@ public class AbpAutofacTests
         var dependencies = typeof(AbpAutofacModule).GetCustomAttributes<DependsOnAttribute>().SelectMany(a => a.ModuleTypes);
 
         Assert.Equal(new[] { typeof(AbpCastleCoreModule) }, dependencies);
+    }
+
+    [Fact]
+    public void Container_Builder_Is_The_One_UseAutofac_Added()
+    {
+        var services = new ServiceCollection().UseAutofac();
+        var factory = services.Select(d => d.ImplementationInstance).OfType<IServiceProviderFactory<ContainerBuilder>>().Single();
+
+        Assert.Same(factory.CreateBuilder(services), services.GetContainerBuilder());
+    }
+
+    [Fact]
+    public void Without_UseAutofac_Lookup_And_Build_Fail()
+    {
+        var services = new ServiceCollection();
+
+        Assert.Contains("UseAutofac", Assert.Throws<AbpException>(() => services.GetContainerBuilder()).Message);
+        Assert.Throws<AbpException>(() => services.BuildAutofacServiceProvider());
+    }
+
+    [Fact]
+    public void Provider_Resolves_From_Collection_Builder_And_Builder_Action()
+    {
+        var services = new ServiceCollection().UseAutofac();
+        services.AddSingleton<Greeter>();
+        services.GetContainerBuilder().RegisterType<Shout>();
+
+        var provider = services.BuildAutofacServiceProvider(builder => builder.RegisterInstance("action"));
+
+        Assert.NotNull(provider.GetService<Greeter>());
+        Assert.NotNull(provider.GetService<Shout>());
+        Assert.Equal("action", provider.GetService<string>());
     }
 
     [Fact]

@@ -2,11 +2,21 @@ using System;
 using Autofac;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp;
+using Volo.Abp.Autofac;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
 public static class AbpAutofacServiceCollectionExtensions
 {
+    public static IServiceCollection UseAutofac(this IServiceCollection services)
+    {
+        Check.NotNull(services, nameof(services));
+
+        var builder = new ContainerBuilder();
+        services.AddObject(builder);
+        return services.AddSingleton<IServiceProviderFactory<ContainerBuilder>>(new AbpAutofacServiceProviderFactory(builder));
+    }
+
     public static ContainerBuilder GetContainerBuilder(this IServiceCollection services)
     {
         Check.NotNull(services, nameof(services));
